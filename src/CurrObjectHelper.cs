@@ -264,6 +264,7 @@ Cscript.exe /nologo /b %IIS_Command_Name% set w3svc/%TargetBindings%/root/appfri
 Cscript.exe /nologo /b %IIS_Command_Name% set w3svc/%TargetBindings%/root/AppPoolId %TargetApppool%
 Cscript.exe /nologo /b %IIS_Command_Name% set w3svc/%TargetBindings%/root/defaultdoc default.aspx
 Cscript.exe /nologo /b %IIS_Command_Name% set w3svc/%TargetBindings%/root/AuthFlags 5
+{0}
 Cscript.exe /nologo /b %IIS_Command_Name% start_server w3svc/%TargetBindings%
 Cscript.exe /nologo /b /h:WScript
 %Microsfot_DoNet_FameWork% /s w3svc/%TargetBindings% 

@@ -51,5 +51,17 @@ namespace IISCommandConfig.Tests
             Assert.Contains("/site " + CurrObjectHelper.AppWebSiteName + " " + CurrObjectHelper.AppWebSitePort + " %cd%\\" + CurrObjectHelper.AppWebSitePath + " " + CurrObjectHelper.AppWebSitePool + " " + CurrObjectHelper.AppWebSiteVersion, user);
             Assert.DoesNotContain("Mimemap", Read(folder, CurrObjectHelper.SystemCommandFileName));
         }
+
+        [Fact]
+        public void SilverlightPutsTheMimemapLineOnceInTheAdsutilSiteBranch()
+        {
+            string folder = Run("/Silverlight");
+
+            string[] lines = Read(folder, CurrObjectHelper.SystemCommandFileName).Split('\n').Select(line => line.Trim()).ToArray();
+            int[] mimemap = Enumerable.Range(0, lines.Length).Where(i => lines[i].Contains("Mimemap")).ToArray();
+            Assert.Single(mimemap);
+            Assert.Equal(CurrObjectHelper.SystemCommandContentSivertLight, lines[mimemap[0]]);
+            Assert.InRange(mimemap[0], Array.IndexOf(lines, ":IIS_Command_Site"), Array.IndexOf(lines, ":IIS_Command_Site_Appcmd"));
+        }
     }
 }
