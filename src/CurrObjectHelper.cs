@@ -190,7 +190,7 @@ ping localhost -n 2 >nul
         /// <summary>
         /// 【系统版】批处理文件中的 Silverlight 设置
         /// </summary>
-        internal const string SystemCommandContentSivertLight = @"Cscript.exe /nologo /b %IIS_Command_Name%  set w3svc/%TargetBindings%/root/Mimemap "".xaml,application/xaml+xml"" "".xap,application/x-silverlight-app""";
+        internal const string SystemCommandContentSilverlight = @"Cscript.exe /nologo /b %IIS_Command_Name%  set w3svc/%TargetBindings%/root/Mimemap "".xaml,application/xaml+xml"" "".xap,application/x-silverlight-app""";
 
         /// <summary>
         /// 【系统版】批处理文件
@@ -397,7 +397,7 @@ exit
             // SystemCommandContent is passed through string.Format, so any literal brace added to
             // the script text must be doubled as {{ or }}. Otherwise Format throws a
             // FormatException and no file is written.
-            streamWriter.Write(string.Format(SystemCommandContent, withSilverlight ? SystemCommandContentSivertLight : ""));
+            streamWriter.Write(string.Format(SystemCommandContent, withSilverlight ? SystemCommandContentSilverlight : ""));
             // Close flushes the buffered text to disk; the file is incomplete until this runs.
             streamWriter.Close();
         }

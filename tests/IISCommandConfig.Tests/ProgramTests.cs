@@ -60,7 +60,7 @@ namespace IISCommandConfig.Tests
             string[] lines = Read(folder, CurrObjectHelper.SystemCommandFileName).Split('\n').Select(line => line.Trim()).ToArray();
             int[] mimemap = Enumerable.Range(0, lines.Length).Where(i => lines[i].Contains("Mimemap")).ToArray();
             Assert.Single(mimemap);
-            Assert.Equal(CurrObjectHelper.SystemCommandContentSivertLight, lines[mimemap[0]]);
+            Assert.Equal(CurrObjectHelper.SystemCommandContentSilverlight, lines[mimemap[0]]);
             Assert.InRange(mimemap[0], Array.IndexOf(lines, ":IIS_Command_Site"), Array.IndexOf(lines, ":IIS_Command_Site_Appcmd"));
         }
     }
