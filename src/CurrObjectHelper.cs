@@ -424,7 +424,7 @@ exit
                 SystemCommandFileName,
                 appServiceName, appServicePort, appServicePath, appServicePool, appServiceVersion,
                 appWebSiteName, appWebSitePort, appWebSitePath, appWebSitePool, appWebSiteVersion,
-                                isJunction ? "junction" : "mklink /j"));
+                isJunction ? "junction" : "mklink /j"));
             // Close flushes the buffered script to disk.
             streamWriter.Close();
         }
